@@ -1,0 +1,39 @@
+using IwbZero.Authorization.Users;
+using WeOnlineApp.Authorization.Roles;
+using WeOnlineApp.Authorization.Users;
+using IwbZero.Configuration;
+using IwbZero.IdentityFramework;
+using IwbZero.Localization.Base.Source;
+
+
+
+namespace WeOnlineApp.Authorization.Users
+{
+	/// <summary>
+    /// UserManager类
+    /// </summary>
+    public class UserManager : IwbUserManager<Role,User > 
+    {
+        public UserManager(
+            UserStore userStore,
+            RoleManager roleManager,
+            Abp.Authorization.IPermissionManager permissionManager,
+            Abp.Domain.Uow.IUnitOfWorkManager unitOfWorkManager,
+            Abp.Runtime.Caching.ICacheManager cacheManager,
+            Abp.Localization.ILocalizationManager localizationManager,
+            Abp.Configuration.ISettingManager settingManager,
+	        IdentityEmailMessageService emailService,
+            IUserTokenProviderAccessor userTokenProviderAccessor)
+            : base(userStore,
+                roleManager, 
+                permissionManager, 
+                unitOfWorkManager, 
+                cacheManager, 
+                localizationManager,
+                emailService, 
+                settingManager,
+                userTokenProviderAccessor) 
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using EldaRo.BaseSysInfo;
+using WeOnlineApp.Authorization.Users;
+
+namespace WeOnlineApp.BaseInfo
+{
+    /// <summary>
+    /// 系统菜单
+    /// </summary>
+    public class SysFunction : IwbSysFunction<User>
+    {
+
+    }
+}

@@ -1,0 +1,12 @@
+using EldaRo.BaseSysInfo;
+using WeOnlineApp.Authorization.Users;
+
+namespace WeOnlineApp.BaseInfo
+{
+    /// <summary>
+    /// 系统_帮助表
+    /// </summary>
+    public class SysHelp : IwbSysHelp<User>
+    {
+    }
+}
