@@ -9,7 +9,6 @@ using Abp.Localization;
 using System.Configuration;
 using System.Linq;
 using WeOnlineApp.BaseInfo;
-using IwbZero.Authorization.Base.SystemInfo;
 namespace WeOnlineApp.Authorization
 {
     /// <summary>

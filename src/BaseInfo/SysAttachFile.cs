@@ -1,4 +1,4 @@
-using EldaRo.BaseSysInfo;
+using IwbZero.BaseSysInfo;
 using WeOnlineApp.Authorization.Users;
 
 namespace WeOnlineApp.BaseInfo

@@ -40,7 +40,7 @@ namespace WeOnlineApp.Configuration
             var list = new List<SelectListItem>() { new SelectListItem { Value = "", Text = L("CacheAll") } };
             foreach (var key in RefreshList)
             {
-                // Each cache name doubles as its localization key in the CalrivexZero source, so a
+                // Each cache name doubles as its localization key in the IwbZero source, so a
                 // new cache also needs a text entry.
                 list.Add(new SelectListItem { Value = key, Text = L(key) });
             }
@@ -50,7 +50,7 @@ namespace WeOnlineApp.Configuration
 
         private static string L(string name)
         {
-            return LocalizationHelper.GetSource("CalrivexZero")
+            return LocalizationHelper.GetSource("IwbZero")
                 .GetString(name);
         }
 

@@ -43,7 +43,7 @@ namespace WeOnlineApp.Configuration
 
         private static string L(string name)
         {
-            return LocalizationHelper.GetSource("CalrivexZero")
+            return LocalizationHelper.GetSource("IwbZero")
                 .GetString(name);
         }
     }

@@ -21,11 +21,9 @@ using WeEngine.ModelInfo;
 using WeEngine.Enum;
 using WeEngine.Message;
 using WeEngine.Packages;
-using uPLibrary.Networking.M2Mqtt.MqttClient;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Configuration;
-using IwbZero.Messages;
 using Abp.Configuration;
 
 namespace WeOnlineApp.MqttClient

@@ -2,6 +2,7 @@ using Abp.Domain.Entities.Auditing;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
+using Microsoft.EntityFrameworkCore;
 using WeOnlineApp.Authorization.Users;
 
 namespace WeOnlineApp.TrainingCamp
@@ -9,6 +10,7 @@ namespace WeOnlineApp.TrainingCamp
     /// <summary>
     /// 训练营运作信息
     /// </summary>
+    [Index(nameof(CampNo))]
     [Table("Train_CampPlayInfos")]
     public class CampPlayInfo : CreationAuditedEntity<string, User>
     {
@@ -35,7 +37,6 @@ namespace WeOnlineApp.TrainingCamp
         /// 训练营编号
         /// </summary>
         [MaxLength(128)]
-        [Index]
         public string CampNo { get; set; }
         /// <summary>
         /// 所属训练营，每个训练营都有自己的标签

@@ -1,6 +1,7 @@
 using Abp.Domain.Entities.Auditing;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
+using Microsoft.EntityFrameworkCore;
 using WeOnlineApp.Authorization.Users;
 
 namespace WeOnlineApp.TrainingCamp
@@ -8,6 +9,7 @@ namespace WeOnlineApp.TrainingCamp
     /// <summary>
     /// 训练营得分详情
     /// </summary>
+    [Index(nameof(CampNo))][Index(nameof(PlayNo))]
     [Table("Train_CampPlayScores")]
     public class CampPlayScoreInfo : CreationAuditedEntity<int, User>
     {
@@ -15,13 +17,11 @@ namespace WeOnlineApp.TrainingCamp
         /// 所属训练营编号
         /// </summary>
         [MaxLength(128)]
-        [Index]
         public string CampNo { get; set; }
         /// <summary>
         /// 运行编号
         /// </summary>
         [MaxLength(128)]
-        [Index]
         public string PlayNo { get; set; }
         /// <summary>
         /// 训练营运作信息

@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using IwbZero.Localization.Base.Source;
 using WeOnlineApp.Authorization.Roles;
 using Microsoft.AspNet.Identity;
 using Abp.Extensions;

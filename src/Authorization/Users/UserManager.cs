@@ -1,9 +1,7 @@
 using IwbZero.Authorization.Users;
 using WeOnlineApp.Authorization.Roles;
 using WeOnlineApp.Authorization.Users;
-using IwbZero.Configuration;
 using IwbZero.IdentityFramework;
-using IwbZero.Localization.Base.Source;
 
 
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Microsoft.AspNet.Identity;
 using Abp.Domain.Services;
 using IwbZero.IdentityFramework;
-using IwbZero.Localization.Base.Source;
 using IwbZero.Runtime.Session;
 using WeOnlineApp.Authorization.Roles;
 using WeOnlineApp.MultiTenancy;

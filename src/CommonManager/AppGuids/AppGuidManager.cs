@@ -9,8 +9,8 @@ using System.Timers;
 using System.Xml;
 using WeOnlineApp.BaseInfo;
 using WeOnlineApp.CommonManager.Sqls;
-using EldaRo.ToolCommon.LogHelpers;
-using EldaRo.ToolCommon.StringModel;
+using IwbZero.ToolCommon.LogHelpers;
+using IwbZero.ToolCommon.StringModel;
 
 namespace WeOnlineApp.CommonManager.AppGuids
 {

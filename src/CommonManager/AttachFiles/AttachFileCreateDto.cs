@@ -65,7 +65,7 @@ namespace WeOnlineApp.CommonManager.AttachFiles
         /// <summary>
         /// 允许的上传类型
         /// </summary>
-        [IgnoreMap]
+        [AutoMapper.Configuration.Annotations.Ignore]
         public string AllowExt { get; set; }
     }
 }

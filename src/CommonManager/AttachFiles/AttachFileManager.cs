@@ -9,7 +9,7 @@ using Abp.Localization;
 using Abp.Localization.Sources;
 using Abp.ObjectMapping;
 using Abp.UI;
-using EldaRo.ToolCommon.LogHelpers;
+using IwbZero.ToolCommon.LogHelpers;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -210,7 +210,7 @@ namespace WeOnlineApp.CommonManager.AttachFiles
 
         private string L(string name, params object[] args)
         {
-            return LocalizationHelper.GetSource("EldaRo").GetString(name, args);
+            return LocalizationHelper.GetSource("IwbZero").GetString(name, args);
         }
     }
 }

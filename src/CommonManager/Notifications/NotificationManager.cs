@@ -2,7 +2,7 @@ using Abp;
 using Abp.Dependency;
 using Abp.Notifications;
 using Abp.Runtime.Session;
-using EldaRo.Runtime.Session;
+using IwbZero.Runtime.Session;
 using System.Threading.Tasks;
 
 namespace WeOnlineApp.CommonManager.Notifications

@@ -1,6 +1,7 @@
 using Abp.Dependency;
 using Abp.Domain.Repositories;
 using Abp.EntityFramework.Repositories;
+using Microsoft.EntityFrameworkCore;
 using System.Linq;
 using System.Threading.Tasks;
 using WeOnlineApp.Authorization.Roles;
@@ -18,22 +19,22 @@ namespace WeOnlineApp.CommonManager.Sqls
 
         public int Execute(string sql, params object[] parameters)
         {
-            return Repository.GetDbContext().Database.ExecuteSqlCommand(sql, parameters);
+            return Repository.GetDbContext().Database.ExecuteSqlRaw(sql, parameters);
         }
 
         public async Task<int> ExecuteAsync(string sql, params object[] parameters)
         {
-            return await Repository.GetDbContext().Database.ExecuteSqlCommandAsync(sql, parameters);
+            return await Repository.GetDbContext().Database.ExecuteSqlRawAsync(sql, parameters);
         }
 
         public IQueryable<T> SqlQuery<T>(string sql, params object[] parameters)
         {
-            return Repository.GetDbContext().Database.SqlQuery<T>(sql, parameters).AsQueryable();
+            return Repository.GetDbContext().Database.SqlQueryRaw<T>(sql, parameters).AsQueryable();
         }
 
         public async Task<IQueryable<T>> SqlQueryAsync<T>(string sql, params object[] parameters)
         {
-            return await Task.FromResult(Repository.GetDbContext().Database.SqlQuery<T>(sql, parameters).AsQueryable());
+            return await Task.FromResult(Repository.GetDbContext().Database.SqlQueryRaw<T>(sql, parameters).AsQueryable());
         }
     }
 }

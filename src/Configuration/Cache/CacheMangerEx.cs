@@ -1,9 +1,8 @@
 using Abp.Domain.Entities;
 using Abp.Domain.Repositories;
 using Abp.Runtime.Caching;
-using CalrivexZero.Authorization.Base.SystemInfo;
-using CalrivexZero.ToolCommon;
-using CalrivexZero.ToolCommon.StringModel;
+using IwbZero.ToolCommon;
+using IwbZero.ToolCommon.StringModel;
 using Newtonsoft.Json;
 using WeEngine.CommonDto;
 using WeEngine.CommonDto.WeInfo;
@@ -16,7 +15,7 @@ using WeEngine.Packages.XmlSetting.Models;
 using WeOnlineApp.BaseInfo;
 using WeOnlineApp.TrainingCamp;
 using WeEngine;
-using System.Data.Entity;
+using Microsoft.EntityFrameworkCore;
 
 namespace WeOnlineApp.Configuration.Cache
 {

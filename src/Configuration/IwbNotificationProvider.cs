@@ -5,7 +5,7 @@ using Abp.Notifications;
 
 namespace WeOnlineApp.Configuration
 {
-    public class CalrivexNotificationProvider : NotificationProvider
+    public class IwbNotificationProvider : NotificationProvider
     {
         public override void SetNotifications(INotificationDefinitionContext context)
         {
@@ -42,7 +42,7 @@ namespace WeOnlineApp.Configuration
 
         private static ILocalizableString L(string name)
         {
-            return new LocalizableString(name, "CalrivexZero");
+            return new LocalizableString(name, "IwbZero");
         }
     }
 }

@@ -6,11 +6,11 @@ using System.Reflection;
 
 namespace WeOnlineApp.Configuration
 {
-    public class CalrivexSettingProvider : SettingProvider
+    public class IwbSettingProvider : SettingProvider
     {
         protected readonly IIocManager IocManager;
 
-        public CalrivexSettingProvider(IIocManager iocManager)
+        public IwbSettingProvider(IIocManager iocManager)
         {
             IocManager = iocManager;
         }
@@ -20,10 +20,10 @@ namespace WeOnlineApp.Configuration
             // These four get real defaults. They are added first so the loop below keeps them.
             var results = new List<SettingDefinition>
             {
-                new SettingDefinition("Abp.Localization.DefaultLanguageName", CalrivexConsts.DefaultLanguage, scopes: SettingScopes.All, isVisibleToClients: true),
+                new SettingDefinition("Abp.Localization.DefaultLanguageName", IwbConsts.DefaultLanguage, scopes: SettingScopes.All, isVisibleToClients: true),
                 new SettingDefinition("App.UiTheme", "red", scopes: SettingScopes.All, isVisibleToClients: true),
-                new SettingDefinition("LOGINPAGEPATH", CalrivexConsts.LoginHomeImagePath, scopes: SettingScopes.All, isVisibleToClients: true), // 系统登录页面
-                new SettingDefinition("HOMEPAGEPATH", CalrivexConsts.LoginHomeImagePath, scopes: SettingScopes.All, isVisibleToClients: true) // 系统首页
+                new SettingDefinition("LOGINPAGEPATH", IwbConsts.LoginHomeImagePath, scopes: SettingScopes.All, isVisibleToClients: true), // 系统登录页面
+                new SettingDefinition("HOMEPAGEPATH", IwbConsts.LoginHomeImagePath, scopes: SettingScopes.All, isVisibleToClients: true) // 系统首页
             };
             // Every public field must be a const string. GetRawConstantValue throws on a non-const
             // field.

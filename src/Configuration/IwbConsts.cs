@@ -3,7 +3,7 @@ using System.Configuration;
 
 namespace WeOnlineApp.Configuration
 {
-    public class CalrivexConsts
+    public class IwbConsts
     {
         public const string ConnectionStringName = "Default";
         /// <summary>
