@@ -36,7 +36,7 @@ namespace WeOnlineApp.Tests
         [Fact]
         public void Start_module_boots_the_core_module_and_resolves_its_managers()
         {
-            Assert.True(_app.Resolve<IAbpModuleManager>().Modules.Any(m => m.Type == typeof(WeOnlineAppCoreModule)));
+            Assert.Contains(_app.Resolve<IAbpModuleManager>().Modules, m => m.Type == typeof(WeOnlineAppCoreModule));
             Assert.NotNull(_app.Resolve<LogInManager>());
             Assert.NotNull(_app.Resolve<UserRegistrationManager>());
             Assert.NotNull(_app.Resolve<TenantManager>());

@@ -28,6 +28,7 @@ namespace WeOnlineApp.Authorization.Users
             _roleManager = roleManager;
 
             AbpSession = NullIwbSession.Instance;
+            LocalizationSourceName = "IwbZero";
         }
 
         public async Task<User> RegisterAsync(string name, string surname, string emailAddress, string userName, string plainPassword, bool isEmailConfirmed)
