@@ -43,5 +43,9 @@ namespace WeOnlineApp.Host
         public DbSet<UserClaim> UserClaims { get; set; }
         public DbSet<UserLoginAttempt> UserLoginAttempts { get; set; }
         public DbSet<PermissionSetting> PermissionSettings { get; set; }
+        public DbSet<NotificationInfo> Notifications { get; set; }
+        public DbSet<UserNotificationInfo> UserNotifications { get; set; }
+        public DbSet<NotificationSubscriptionInfo> NotificationSubscriptions { get; set; }
+        public DbSet<TenantNotificationInfo> TenantNotifications { get; set; }
     }
 }
