@@ -29,6 +29,7 @@ namespace WeOnlineApp.Tests
                 "[{\"AppId\":\"WeOnlineApp\",\"Name\":\"tests\",\"SecretKey\":\"tests\",\"ServerIp\":\"127.0.0.1\",\"ServerPort\":1883}]");
             Platform = new PlatformServer(PlatformPort, DataPath);
             Platform.Start();
+            Microsoft.AspNet.SignalR.GlobalHost.HubPipeline.AddModule(new HubWatcher());
             WeOnlineAppHostModule.ConnectionString = "Data Source=" + Path.Combine(Folder, "app.db");
             Bootstrapper = AbpBootstrapper.Create<WeOnlineAppHostModule>();
             Bootstrapper.Initialize();

@@ -394,11 +394,11 @@ namespace WeOnlineApp.MqttClient
                     UnitOfWorkManager.Current.SaveChanges();
                 }
                 CacheMangerEx.SetPlayInfo(CacheManager, play);
-                // Browsers reload before the play row itself is saved, so a reload can still read
-                // the old database state; the cache already holds the new state.
-                IwbHubContext.Clients.Group(play.InvitationCode).getReloadPage(new { playNo = play.Id }.Obj2String());
                  PlayRepository.Update(play);
                 UnitOfWorkManager.Current.SaveChanges();
+                // Browsers are told to reload only after the play row is saved, so a reload reads
+                // the new state.
+                IwbHubContext.Clients.Group(play.InvitationCode).getReloadPage(new { playNo = play.Id }.Obj2String());
             }
         }
 
@@ -521,12 +521,12 @@ namespace WeOnlineApp.MqttClient
                         var old = oldTagScore?.FirstOrDefault(a => a.TagNo.Trim() == tagScore.TagNo.Trim());
                         if (old != null)
                         {
-                            tagScore.SystemScore = old.SystemScore + tagScore.SystemScore ;
                             // A correction score of zero stays zero. A non-zero correction grows
-                            // by this round's system score, already added to the old one above,
-                            // before that total is capped. For example, old system 5 and
-                            // correction 3 with an incoming 4 give system 9 and correction 3+9=12.
+                            // by this round's system score, taken before the old one is added
+                            // below. For example, old system 5 and correction 3 with an incoming 4
+                            // give correction 3+4=7 and system 9.
                             tagScore.CorrectionScore = old.CorrectionScore == 0 ? 0 : old.CorrectionScore + tagScore.SystemScore;
+                            tagScore.SystemScore = old.SystemScore + tagScore.SystemScore ;
                             // The accumulated system score is capped at the tag's total. For
                             // example, 9 against a total of 8 is stored as 8.
                             tagScore.SystemScore= tagScore.SystemScore > tagScore.TotalScore ? tagScore.TotalScore : tagScore.SystemScore;

@@ -524,18 +524,18 @@ namespace WeOnlineApp.Configuration.Cache
         }
 
         /// <summary>
-        /// These setters write under "ScenePath-" plus the path. That is not the "SceneNos-" key
-        /// the getters read, so the two kinds of entry are stored separately.
+        /// These setters write under "SceneNos-" plus the play number, the key the getters read,
+        /// so a stored list is what GetScenePathList and GetSceneListAsync return.
         /// </summary>
         public async static Task SetSceneNosAsync(this ICacheManager CacheManager, string path, ScenePathDto paths)
         {
             await CacheManager.GetCache("SceneInfoCache")
-                    .SetAsync("ScenePath-" + path, paths);
+                    .SetAsync("SceneNos-" + path, paths);
         }
         public static void SetScenePathList(this ICacheManager CacheManager, string path, ScenePathDto paths)
         {
             CacheManager.GetCache("SceneInfoCache")
-                    .Set("ScenePath-" + path, paths);
+                    .Set("SceneNos-" + path, paths);
         }
 
         /// <summary>
