@@ -417,7 +417,7 @@ namespace WeOnlineApp.Configuration.Cache
                                     attachInfos.Add(new CampAttachDto()
                                     {
                                         AttachNo = anno,
-                                        CampNo = no,
+                                        CampNo = campNo,
                                         FileType = modelAttach.FileType,
                                         FileTitle = modelAttach.FileTitle,
                                         FileName = modelAttach.FileName,
