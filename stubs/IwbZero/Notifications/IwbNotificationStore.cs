@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Abp;
 using Abp.Dependency;
@@ -93,7 +94,7 @@ namespace IwbZero.Notifications
 
         public async Task DeleteAllUserNotificationsAsync(UserIdentifier user, UserNotificationState? state, DateTime? startDate, DateTime? endDate)
         {
-            foreach (var userNotification in Filter(await _userNotifications.GetAllListAsync(), user, state, startDate, endDate))
+            foreach (var userNotification in await _userNotifications.GetAllListAsync(Filter(user, state, startDate, endDate)))
             {
                 await _userNotifications.DeleteAsync(userNotification);
             }
@@ -103,7 +104,7 @@ namespace IwbZero.Notifications
 
         public async Task<List<UserNotificationInfoWithNotificationInfo>> GetUserNotificationsWithNotificationsAsync(UserIdentifier user, UserNotificationState? state, int skipCount, int maxResultCount, DateTime? startDate, DateTime? endDate)
         {
-            var userNotifications = Filter(await _userNotifications.GetAllListAsync(), user, state, startDate, endDate)
+            var userNotifications = (await _userNotifications.GetAllListAsync(Filter(user, state, startDate, endDate)))
                 .OrderByDescending(n => n.CreationTime).Skip(skipCount).Take(maxResultCount).ToList();
             var result = new List<UserNotificationInfoWithNotificationInfo>();
             foreach (var userNotification in userNotifications)
@@ -119,8 +120,8 @@ namespace IwbZero.Notifications
         public List<UserNotificationInfoWithNotificationInfo> GetUserNotificationsWithNotifications(UserIdentifier user, UserNotificationState? state, int skipCount, int maxResultCount, DateTime? startDate, DateTime? endDate) =>
             AsyncHelper.RunSync(() => GetUserNotificationsWithNotificationsAsync(user, state, skipCount, maxResultCount, startDate, endDate));
 
-        public async Task<int> GetUserNotificationCountAsync(UserIdentifier user, UserNotificationState? state, DateTime? startDate, DateTime? endDate) =>
-            Filter(await _userNotifications.GetAllListAsync(), user, state, startDate, endDate).Count();
+        public Task<int> GetUserNotificationCountAsync(UserIdentifier user, UserNotificationState? state, DateTime? startDate, DateTime? endDate) =>
+            _userNotifications.CountAsync(Filter(user, state, startDate, endDate));
         public int GetUserNotificationCount(UserIdentifier user, UserNotificationState? state, DateTime? startDate, DateTime? endDate) =>
             AsyncHelper.RunSync(() => GetUserNotificationCountAsync(user, state, startDate, endDate));
 
@@ -144,11 +145,11 @@ namespace IwbZero.Notifications
             throw new NotSupportedException("This back end publishes notifications in no user's name.");
         }
 
-        private static IEnumerable<UserNotificationInfo> Filter(IEnumerable<UserNotificationInfo> userNotifications, UserIdentifier user,
-            UserNotificationState? state, DateTime? startDate, DateTime? endDate)
+        /// <summary>One user's notifications, of a state and a time span when given; the database applies it.</summary>
+        private static Expression<Func<UserNotificationInfo, bool>> Filter(UserIdentifier user, UserNotificationState? state, DateTime? startDate, DateTime? endDate)
         {
-            return userNotifications.Where(n => n.TenantId == user.TenantId && n.UserId == user.UserId && (state == null || n.State == state) &&
-                                                (startDate == null || n.CreationTime >= startDate) && (endDate == null || n.CreationTime <= endDate));
+            return n => n.TenantId == user.TenantId && n.UserId == user.UserId && (state == null || n.State == state) &&
+                        (startDate == null || n.CreationTime >= startDate) && (endDate == null || n.CreationTime <= endDate);
         }
     }
 }
