@@ -31,8 +31,8 @@ namespace WeOnlineApp.Configuration
             foreach (var item in fields)
             {
                 // Settings found by reflection have no default value, so reads return null until a
-                // value is stored.
-                var definition = new SettingDefinition(item.GetRawConstantValue().ToString(), null, scopes: SettingScopes.All, isVisibleToClients: true);
+                // value is stored. The default user password stays on the server.
+                var definition = new SettingDefinition(item.GetRawConstantValue().ToString(), null, scopes: SettingScopes.All, isVisibleToClients: item.Name != nameof(CalrivexSettingNames.UserDefaultPassword));
                 // Skips names already defined above, such as App.UiTheme, LOGINPAGEPATH and
                 // HOMEPAGEPATH, because defining a setting twice would clash.
                 if (!results.Exists(r => r.Name == definition.Name))

@@ -104,10 +104,13 @@ namespace WeOnlineApp.CommonManager.AppGuids
         /// <returns></returns>
         public int GetNextId()
         {
-            int result = LastId;
-            LastId += Step;
-            LastDate = DateTime.Now;
-            return result;
+            lock (this)
+            {
+                int result = LastId;
+                LastId += Step;
+                LastDate = DateTime.Now;
+                return result;
+            }
         }
     }
 
@@ -138,10 +141,11 @@ namespace WeOnlineApp.CommonManager.AppGuids
         /// <returns></returns>
         public static int GetNextRecordId(AppGuidType type)
         {
-            HasChanged = true;
             if (RecordIddDictionary.TryGetValue(type, out var recordId))
             {
-                return recordId.GetNextId();
+                var result = recordId.GetNextId();
+                HasChanged = true;
+                return result;
             }
 
             throw new UserFriendlyException("获取下一记录ID失败！");
@@ -227,6 +231,7 @@ namespace WeOnlineApp.CommonManager.AppGuids
             {
                 return;
             }
+            HasChanged = false;
             string xmlStr = "";
             foreach (var item in RecordIddDictionary)
             {
@@ -242,9 +247,8 @@ namespace WeOnlineApp.CommonManager.AppGuids
             catch (Exception ex)
             {
                 LogHelper.LogError(typeof(RecordIdManager), ex);
+                HasChanged = true;
             }
-
-            HasChanged = false;
         }
 
         /// <summary>
