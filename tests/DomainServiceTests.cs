@@ -55,6 +55,9 @@ namespace WeOnlineApp.Tests
             await Assert.ThrowsAsync<UserFriendlyException>(() => manager.FileUpload(new AttachFileCreateDto("Camp", "Image", "k", Base64("x"), "doc", "pdf", "pdf") { FilePath = "../../../outside" }));
             Assert.Empty(await _app.Resolve<IRepository<SysAttachFile>>().GetAllListAsync(a => a.SourceKey == "k"));
 
+            var tool = "tool" + Guid.NewGuid().ToString("N");
+            await Assert.ThrowsAsync<UserFriendlyException>(() => manager.FileUpload(Base64("x"), "Upload/Plain", tool, "exe"));
+            Assert.False(File.Exists(Path.Combine(AppContext.BaseDirectory, "Upload", "Plain", tool + ".exe")));
             await manager.FileUpload(Base64("plain"), "Upload/Plain", "note", "txt");
             Assert.Contains(Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Upload", "Plain")), f => File.ReadAllText(f) == "plain");
         }
@@ -134,6 +137,8 @@ namespace WeOnlineApp.Tests
             IwbHub.UserList.Single(u => u.UserNo == "user-1").LastDateTime = DateTime.Now.AddHours(-2);
             Hub("conn-3").Clean();
             Assert.Null(Hub("conn-3").GetConnectionId("user-1"));
+            Parallel.For(0, 2000, i => Hub("conn-p" + i).RegisterClient("user-p" + i));
+            Assert.Equal(2000, IwbHub.UserList.Count(u => u.UserNo.StartsWith("user-p")));
 
             Hub("conn-3").SendCurrentScenePath("G-hub", "1-2", "scene two");
             var call = HubWatcher.WaitFor("G-hub", "GetCurrentScenePath");

@@ -52,19 +52,22 @@ namespace WeOnlineApp.Hubs
 
         public void RegisterClient(string userNo)
         {
-            var o_s = UserList.FirstOrDefault(a => a.UserNo==userNo);
-
-            if (o_s == null)
+            lock (_userList)
             {
-                UserList.Add( new UserClient(userNo,Context.ConnectionId));
-            }
-            else
-            {
-                o_s.ConnectionId = Context.ConnectionId;
-                o_s.LastDateTime = DateTime.Now;
-            }
+                var o_s = UserList.FirstOrDefault(a => a.UserNo==userNo);
 
-            Clean();
+                if (o_s == null)
+                {
+                    UserList.Add( new UserClient(userNo,Context.ConnectionId));
+                }
+                else
+                {
+                    o_s.ConnectionId = Context.ConnectionId;
+                    o_s.LastDateTime = DateTime.Now;
+                }
+
+                Clean();
+            }
         }
 
 
@@ -75,15 +78,18 @@ namespace WeOnlineApp.Hubs
         /// <returns></returns>
         public string GetConnectionId(string userNo)
         {
-            var user = UserList.FirstOrDefault(a => a.UserNo == userNo);
-            Clean();
-            if(user ==null)
+            lock (_userList)
             {
-                return null;
-            }
-            else
-            {
-                return user.ConnectionId;
+                var user = UserList.FirstOrDefault(a => a.UserNo == userNo);
+                Clean();
+                if(user ==null)
+                {
+                    return null;
+                }
+                else
+                {
+                    return user.ConnectionId;
+                }
             }
         }
 
@@ -103,13 +109,16 @@ namespace WeOnlineApp.Hubs
         /// </summary>
         public void Clean()
         {
-            var del = UserList.Where(a => a.LastDateTime.AddHours(1) < DateTime.Now).ToList();
-
-            if (del.Any())
+            lock (_userList)
             {
-                foreach (var item in del)
+                var del = UserList.Where(a => a.LastDateTime.AddHours(1) < DateTime.Now).ToList();
+
+                if (del.Any())
                 {
-                    UserList.Remove(item);
+                    foreach (var item in del)
+                    {
+                        UserList.Remove(item);
+                    }
                 }
             }
         }

@@ -89,7 +89,7 @@ namespace WeOnlineApp.CommonManager.AttachFiles
         [DisableAuditing]
         public async Task FileUpload(string fileInfo, string filePath, string fileName, string fileExt)
         {
-            if (await IsValidFileType(fileExt, allowExts: null, isName: false))
+            if (await IsValidFileType(fileExt, allowExts: null, isName: false, checkAll: true))
             {
                 var lcRetVal = Base64ToFile(fileInfo, fileName ?? "", fileExt, filePath);
 
