@@ -128,6 +128,7 @@ namespace WeOnlineApp.Tests
             {
                 Assert.Equal(new[] { "a", "b", "c" }, await Cache.GetCampTags("C" + id, camps));
                 Assert.Null(await Cache.GetCampTags("N" + id, camps));
+                Assert.IsType<List<string>>(Cache.GetCache("CampInfoCache").GetOrDefault("TAGC" + id));
                 Assert.Equal("play name", Cache.GetGroupRunningInfo("P" + id, plays).Name);
                 Assert.Equal("async play", (await Cache.GetGroupRunningInfoAsync("Q" + id, plays)).Name);
                 Assert.Equal("camp", Cache.GetPlayInfo("P" + id, plays).CampInfo.Name);
@@ -161,6 +162,7 @@ namespace WeOnlineApp.Tests
             var attaches = await _app.InUow(() => Cache.GetSceneAttaches(campNo, "S1", _app.Resolve<IRepository<CampSceneMapInfo>>(), _app.Resolve<IRepository<SysAttachFile>>()));
             Assert.Equal(new[] { "two", "one" }, attaches.Select(a => a.FileName));
             Assert.All(attaches, a => Assert.Equal(campNo, a.CampNo));
+            Assert.IsType<List<CampAttachDto>>(Cache.GetCache("SceneInfoCache").GetOrDefault("A-" + campNo + "-S1"));
             Assert.Null(await _app.InUow(() => Cache.GetSceneAttaches(campNo, "S2", _app.Resolve<IRepository<CampSceneMapInfo>>(), _app.Resolve<IRepository<SysAttachFile>>())));
         }
     }

@@ -250,7 +250,7 @@ namespace WeOnlineApp.Configuration.Cache
         {
             // Entries are keyed "TAG" plus the camp Id in "CampInfoCache".
             return await CacheManager.GetCache("CampInfoCache")
-                   .Get("TAG" + no, async () =>
+                   .GetAsync("TAG" + no, async () =>
                    {
                        var item = await rep.FirstOrDefaultAsync(a => a.Id == no);
                        // Returns null both when the camp is missing and when its tag string is
@@ -395,7 +395,7 @@ namespace WeOnlineApp.Configuration.Cache
             // Entries are keyed "A-{campNo}-{sceneNo}". For example, camp "C1" with scene "S2"
             // uses "A-C1-S2".
             return await CacheManager.GetCache("SceneInfoCache")
-                    .Get("A-" + campNo + "-" + no, async () =>
+                    .GetAsync("A-" + campNo + "-" + no, async () =>
                     {
 
                         var one = await rep.FirstOrDefaultAsync(a => a.CampNo == campNo && a.SceneNo == no);
