@@ -84,7 +84,7 @@ namespace WeOnlineApp.Tests
             var notifications = (await Received(user)).Select(n => n.Notification).OrderBy(n => n.Severity).ToList();
             Assert.All(notifications, n => Assert.Equal("UserSendMsg", n.NotificationName));
             Assert.Equal(new[] { "hello", "careful" }, notifications.Select(n => ((MessageNotificationData)n.Data).Message));
-            Assert.Equal(new[] { NotificationSeverity.Info, NotificationSeverity.Warn }, notifications.Select(n => n.Severity));
+            Assert.Equal(new[] { NotificationSeverity.Success, NotificationSeverity.Warn }, notifications.Select(n => n.Severity));
         }
 
         [Fact]

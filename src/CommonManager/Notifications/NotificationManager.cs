@@ -30,7 +30,7 @@ namespace WeOnlineApp.CommonManager.Notifications
 
         public async Task SendMsgAsync(UserIdentifier user, string message)
         {
-            await SendMsgAsync(user, message, NotificationSeverity.Info);
+            await SendMsgAsync(user, message, NotificationSeverity.Success);
         }
 
         public async Task SendMsgAsync(UserIdentifier user, string message, NotificationSeverity severity)
@@ -45,7 +45,7 @@ namespace WeOnlineApp.CommonManager.Notifications
 
         public async Task SendMsgAsync(string msgName, string message)
         {
-            await SendMsgAsync(msgName, message, NotificationSeverity.Info);
+            await SendMsgAsync(msgName, message, NotificationSeverity.Success);
         }
 
         public async Task SendMsgAsync(string msgName, string message, NotificationSeverity severity)
