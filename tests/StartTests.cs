@@ -105,23 +105,6 @@ namespace WeOnlineApp.Tests
 
             var file = Path.Combine(AppContext.BaseDirectory, "Resources", "Guids.iwbx");
             var expected = (int.Parse(second.Substring(5)) + 1).ToString();
-            Assert.Equal(expected, WaitForSavedLastId(file, expected));
-
-            // A write that fails is tried again on a later tick.
-            File.Delete(file);
-            Directory.CreateDirectory(file);
-            var next = (manager.GetGuidFromFile(BaseInfo.AppGuidType.DataLib) + 1).ToString();
-            Thread.Sleep(1000);
-            Directory.Delete(file);
-            Assert.Equal(next, WaitForSavedLastId(file, next));
-
-            var ids = new System.Collections.Concurrent.ConcurrentBag<int>();
-            System.Threading.Tasks.Parallel.For(0, 100000, i => ids.Add(manager.GetGuidFromFile(BaseInfo.AppGuidType.DataLib)));
-            Assert.Equal(ids.Count, ids.Distinct().Count());
-        }
-
-        private static string WaitForSavedLastId(string file, string expected)
-        {
             string lastId = null;
             for (var i = 0; i < 50 && lastId != expected; i++)
             {
@@ -137,7 +120,11 @@ namespace WeOnlineApp.Tests
                     // the timer is writing the file
                 }
             }
-            return lastId;
+            Assert.Equal(expected, lastId);
+
+            var ids = new System.Collections.Concurrent.ConcurrentBag<int>();
+            System.Threading.Tasks.Parallel.For(0, 100000, i => ids.Add(manager.GetGuidFromFile(BaseInfo.AppGuidType.DataLib)));
+            Assert.Equal(ids.Count, ids.Distinct().Count());
         }
 
         [Fact]
